@@ -1,0 +1,45 @@
+// Host stand-in for Inventor's theme and API image services (Autodesk.Inventor.InvIntegration): the current theme
+// and its icon folder, and the images add-ins give their API-created ribbon commands.
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Imaging;
+
+namespace Autodesk.Inventor.InvIntegration
+{
+    public enum InvThemeType { LightTheme, DarkTheme }
+
+    public class InvThemeManager
+    {
+        public static InvThemeManager Instance { get; } = new InvThemeManager();
+
+        public InvThemeType CurrentThemeType { get; set; } = InvThemeType.LightTheme;
+
+        // The installed icon folder: "Images" next to this assembly unless the host sets another one.
+        public string ImageFolder { get; set; } = Path.Combine(Path.GetDirectoryName(typeof(InvThemeManager).Assembly.Location) ?? ".", "Images");
+
+        // The folder of the theme's icons ("Light/" or "Dark/" under ImageFolder), ending with a separator.
+        public string GetThemeImagePath(bool bForceUseLightIcon)
+        {
+            bool light = bForceUseLightIcon || CurrentThemeType == InvThemeType.LightTheme;
+            return Path.Combine(ImageFolder, light ? "Light" : "Dark") + Path.DirectorySeparatorChar;
+        }
+    }
+
+    public static class APIRibbonItemImages
+    {
+        private static readonly Dictionary<string, BitmapSource> s_images = new Dictionary<string, BitmapSource>();
+
+        // The host caches here the image an add-in gives a command it creates through the API.
+        public static void AddRibbonImage(string commandId, bool bLarge, BitmapSource image)
+        {
+            s_images[Key(commandId, bLarge)] = image;
+        }
+
+        public static BitmapSource GetCachedRibbonImages(string commandId, bool bLarge)
+        {
+            return commandId != null && s_images.TryGetValue(Key(commandId, bLarge), out var image) ? image : null;
+        }
+
+        private static string Key(string commandId, bool bLarge) => commandId + (bLarge ? "|32" : "|16");
+    }
+}
