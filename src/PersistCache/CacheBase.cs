@@ -1,0 +1,31 @@
+using Autodesk.Ribbon.FlowRibbon;
+using Autodesk.Windows;
+
+namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
+{
+    //
+    // Summary:
+    //     What InvRibbonPersistMgr read from a ribbon customization for one ribbon (RibbonId).
+    //     The Cache methods only keep that data and touch no WPF type; ApplyChanges puts it
+    //     on FlowRibbonControl.GetRibbonById(RibbonId). A ribbon, tab, panel or item that is
+    //     not there is skipped.
+    public abstract class CacheBase
+    {
+        protected CacheBase(string ribbonId)
+        {
+            RibbonId = ribbonId;
+        }
+
+        public string RibbonId { get; }
+
+        public abstract void ApplyChanges();
+
+        // The flow panel source of the panel panelId on the tab tabId, null when one of them is not there.
+        protected static FlowRibbonPanelSource FindPanelSource(FlowRibbonControl ribbon, string tabId, string panelId)
+        {
+            RibbonTab tab = ribbon.FindTab(tabId);
+            RibbonPanel panel = tab == null ? null : tab.FindPanel(panelId);
+            return panel == null ? null : panel.Source as FlowRibbonPanelSource;
+        }
+    }
+}

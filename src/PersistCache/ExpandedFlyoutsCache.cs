@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using Autodesk.Ribbon.FlowRibbon;
+using Autodesk.Windows;
+
+namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
+{
+    //
+    // Summary:
+    //     The flyouts (list buttons) the user expanded in their panel, known by their cookie.
+    public class ExpandedFlyoutsCache : CacheBase
+    {
+        private readonly List<(string TabId, string PanelId, string Cookie)> m_items = new List<(string TabId, string PanelId, string Cookie)>();
+
+        public ExpandedFlyoutsCache(string ribbonId)
+            : base(ribbonId)
+        {
+        }
+
+        internal IReadOnlyList<(string TabId, string PanelId, string Cookie)> Items
+        {
+            get { return m_items; }
+        }
+
+        // cmdId is the cookie of the flyout, panelId the Source.Id of its panel. An entry
+        // of another ribbon than RibbonId is not this cache's and is left out.
+        public void Cache(string ribbonId, string tabId, string cmdId, string panelId)
+        {
+            if (!string.IsNullOrEmpty(ribbonId) && ribbonId != RibbonId)
+                return;
+
+            var entry = (tabId, panelId, cmdId);
+            if (!m_items.Contains(entry))
+                m_items.Add(entry);
+        }
+
+        public override void ApplyChanges()
+        {
+            FlowRibbonControl ribbon = FlowRibbonControl.GetRibbonById(RibbonId);
+            if (ribbon == null)
+                return;
+
+            foreach (var entry in m_items)
+            {
+                FlowRibbonPanelSource source = FindPanelSource(ribbon, entry.TabId, entry.PanelId);
+                RibbonItem flyout = source == null ? null : FindFlyout(source.Items, entry.Cookie);
+                if (flyout != null)
+                    source.ExpandFlyout(flyout);
+            }
+        }
+
+        // A flyout already expanded is no longer among the items, so it is not found again.
+        private static RibbonItem FindFlyout(RibbonItemCollection items, string cookie)
+        {
+            foreach (RibbonItem item in items)
+            {
+                var rowPanel = item as RibbonRowPanel;
+                if (rowPanel != null)
+                {
+                    RibbonItem found = FindFlyout(rowPanel.Items, cookie);
+                    if (found != null)
+                        return found;
+                }
+                else if (item is RibbonListButton && item.Cookie == cookie)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+    }
+}
