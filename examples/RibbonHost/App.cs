@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+using Autodesk.Inventor.InvAIRLookResources;
+using Autodesk.Inventor.InvIntegration;
+using Autodesk.Inventor.InvRibbonUIResources;
+using Autodesk.Windows;
+
+namespace RibbonHost
+{
+    /// <summary>
+    /// The host's part, as Inventor plays it: hand the library its dispatcher and icon table, build the "Part" ribbon,
+    /// initialise it through the library, show it with a search box, and load/save the user's ribbon customization.
+    /// </summary>
+    public class App : Application
+    {
+        private const string InventorVersion = "2025";
+        private const string HighlightNewPath = "/InvRibbonUIResources;component/Resources/HighlightNew/";
+
+        // Command id -> image id; Inventor installs the icons (<image id>_16x16.ico, _32x32.ico) with its themes.
+        private static readonly Dictionary<string, string> s_imageIds = new Dictionary<string, string>
+        {
+            ["PartExtrudeCmd"] = "PartExtrude",
+            ["PartRevolveCmd"] = "PartRevolve",
+            ["PartFilletCmd"] = "PartFillet",
+            ["PartChamferCmd"] = "PartChamfer",
+            ["PartShellCmd"] = "PartShell",
+            ["PartDraftCmd"] = "PartDraft",
+            ["AppMeasureDistanceCmd"] = "AppMeasureDistance",
+            ["AppApplicationOptionsCmd"] = "AppApplicationOptions",
+            [InventorCmdHandler.AppearanceComboId] = "PartAppearance",
+        };
+
+        private static readonly string s_customizationFile =
+            Path.Combine(UIGlobal.UICustomizationFolder, UISettingConsts.CUSTOMIZATIONFILENAME);
+
+        private InvFlowRibbonControl m_ribbon;
+
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            InvFlowRibbonUtil.MessageDispatcher = new InventorCmdHandler();
+            InvFlowRibbonItem.InstallFlowRibbonItemCreator();
+            foreach (KeyValuePair<string, string> entry in s_imageIds)
+                Module.Resources[entry.Key] = entry.Value;
+            HighlightNewManager.Initialize(HighlightNewPath);
+            new ToolTipHelpHandler();
+
+            var appearance = new InvFlowRibbonComboBox { Id = InventorCmdHandler.AppearanceComboId, Text = "Appearance" };
+            m_ribbon = BuildRibbon(appearance);
+            InvFlowRibbonUtil.InitButtons(m_ribbon);
+            m_ribbon.InitLoadedRibbon();
+            appearance.DoIdleUpdateContent();   // Inventor refreshes its combos on idle; the example fills this one once
+            LoadCustomization();
+
+            MainWindow = new Window { Title = "RibbonHost", Width = 1000, Height = 500, Content = BuildContent() };
+            MainWindow.ContentRendered += (sender, args) => HighlightNewManager.Instance.IsHighlightRibbon = true;
+            MainWindow.Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            SaveCustomization();
+            base.OnExit(e);
+        }
+
+        private static InvFlowRibbonControl BuildRibbon(InvFlowRibbonComboBox appearance)
+        {
+            var ribbon = new InvFlowRibbonControl { Id = "Part" };
+            ribbon.Tabs.Add(Tab("id_TabModel", "3D Model",
+                Panel("id_PanelP_ModelCreate", "Create",
+                    Button("PartExtrudeCmd", "Extrude", true),
+                    Button("PartRevolveCmd", "Revolve", true),
+                    SplitButton("PartFilletSplit", Button("PartFilletCmd", "Fillet"), Button("PartChamferCmd", "Chamfer"))),
+                Panel("id_PanelP_ModelModify", "Modify", Button("PartShellCmd", "Shell"), Button("PartDraftCmd", "Draft"))));
+            ribbon.Tabs.Add(Tab("id_TabTools", "Tools",
+                Panel("id_PanelP_ToolsMeasure", "Measure", Button("AppMeasureDistanceCmd", "Distance")),
+                Panel("id_PanelP_ToolsOptions", "Options", Button("AppApplicationOptionsCmd", "Application Options"), appearance)));
+            return ribbon;
+        }
+
+        private static InvFlowRibbonTab Tab(string id, string title, params RibbonPanel[] panels)
+        {
+            var tab = new InvFlowRibbonTab { Id = id, Title = title };
+            foreach (RibbonPanel panel in panels)
+                tab.Panels.Add(panel);
+            return tab;
+        }
+
+        private static InvFlowRibbonPanel Panel(string id, string title, params RibbonItem[] items)
+        {
+            var source = new InvFlowRibbonPanelSource { Id = id, Title = title };
+            foreach (RibbonItem item in items)
+                source.Items.Add(item);
+            return new InvFlowRibbonPanel { Source = source };
+        }
+
+        private static InvFlowRibbonButton Button(string id, string text, bool large = false)
+        {
+            var button = new InvFlowRibbonButton { Id = id, Text = text, ShowText = true };
+            if (large)
+                button.Size = RibbonItemSize.Large;
+            return button;
+        }
+
+        private static InvFlowRibbonSplitButton SplitButton(string id, params RibbonItem[] items)
+        {
+            var split = new InvFlowRibbonSplitButton { Id = id };
+            foreach (RibbonItem item in items)
+                split.Items.Add(item);
+            return split;
+        }
+
+        // The ribbon above the host's search box; picking a result shows where the command lives.
+        private UIElement BuildContent()
+        {
+            var search = new TextBox();
+            var results = new ListBox { DisplayMemberPath = "Text" };
+            search.TextChanged += (sender, args) =>
+            {
+                results.Items.Clear();
+                InvFlowRibbonSearcher.Inst.Search(search.Text, new SearchResultList(results));
+            };
+            results.SelectionChanged += (sender, args) => (results.SelectedItem as InventorSearchResult)?.ShowLocation();
+
+            var content = new DockPanel();
+            DockPanel.SetDock(m_ribbon, Dock.Top);
+            DockPanel.SetDock(search, Dock.Top);
+            content.Children.Add(m_ribbon);
+            content.Children.Add(search);
+            content.Children.Add(results);
+            return content;
+        }
+
+        private void LoadCustomization()
+        {
+            if (!File.Exists(s_customizationFile))
+                return;
+
+            var doc = new XmlDocument();
+            doc.Load(s_customizationFile);
+            InvRibbonPersistMgr.x.LoadRibbonCustomizationFromXmlString(doc, m_ribbon);
+        }
+
+        private void SaveCustomization()
+        {
+            InvRibbonPersistMgr persist = InvRibbonPersistMgr.x;
+            persist.CreateXmlDocument(InventorVersion);
+            if (persist.SaveRibbonCustomization(m_ribbon, ComponentManager.QuickAccessToolBar))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(s_customizationFile));
+                File.WriteAllText(s_customizationFile, persist.SaveXMLDocumentToXmlString());
+            }
+            persist.DestroyXmlDocument();
+        }
+
+        /// <summary>The host's search box: collects what the searcher reports into the result list.</summary>
+        private class SearchResultList : ISearchResults
+        {
+            private readonly ListBox m_list;
+
+            public SearchResultList(ListBox list)
+            {
+                m_list = list;
+            }
+
+            public bool IsCanceled => false;
+
+            public void Add(RibbonItem result)
+            {
+                m_list.Items.Add(result);
+            }
+        }
+    }
+}
