@@ -245,7 +245,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                                     ApplicationMenuItem menuItem = item as ApplicationMenuItem;
 						            if( menuItem != null)
 						            {
-							            fname = rootItem.LargeImage.ToString();
+							            fname = menuItem.LargeImage.ToString();
 							            if(fname != null)
 							            {
 								            // find the last "\"
