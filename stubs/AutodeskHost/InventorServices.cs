@@ -1,6 +1,5 @@
 // Host stand-in for Inventor's theme and API image services (Autodesk.Inventor.InvIntegration): the current theme
 // and its icon folder, and the images add-ins give their API-created ribbon commands.
-using System.Collections.Generic;
 using System.IO;
 using System.Windows.Media.Imaging;
 
@@ -27,19 +26,7 @@ namespace Autodesk.Inventor.InvIntegration
 
     public static class APIRibbonItemImages
     {
-        private static readonly Dictionary<string, BitmapSource> s_images = new Dictionary<string, BitmapSource>();
-
-        // The host caches here the image an add-in gives a command it creates through the API.
-        public static void AddRibbonImage(string commandId, bool bLarge, BitmapSource image)
-        {
-            s_images[Key(commandId, bLarge)] = image;
-        }
-
-        public static BitmapSource GetCachedRibbonImages(string commandId, bool bLarge)
-        {
-            return commandId != null && s_images.TryGetValue(Key(commandId, bLarge), out var image) ? image : null;
-        }
-
-        private static string Key(string commandId, bool bLarge) => commandId + (bLarge ? "|32" : "|16");
+        // The images add-ins give the commands they create through the API; no add-in runs with this stand-in.
+        public static BitmapSource GetCachedRibbonImages(string commandId, bool bLarge) => null;
     }
 }
