@@ -20,10 +20,11 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
 
         public abstract void ApplyChanges();
 
-        // The flow panel source of the panel panelId on the tab tabId, null when one of them is not there.
-        protected static FlowRibbonPanelSource FindPanelSource(FlowRibbonControl ribbon, string tabId, string panelId)
+        // The flow panel source of the panel panelId on the tab tabId of this cache's ribbon, null when one of them is not there.
+        protected FlowRibbonPanelSource FindPanelSource(string tabId, string panelId)
         {
-            RibbonTab tab = ribbon.FindTab(tabId);
+            FlowRibbonControl ribbon = FlowRibbonControl.GetRibbonById(RibbonId);
+            RibbonTab tab = ribbon == null ? null : ribbon.FindTab(tabId);
             RibbonPanel panel = tab == null ? null : tab.FindPanel(panelId);
             return panel == null ? null : panel.Source as FlowRibbonPanelSource;
         }

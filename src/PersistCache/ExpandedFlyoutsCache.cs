@@ -35,13 +35,9 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
 
         public override void ApplyChanges()
         {
-            FlowRibbonControl ribbon = FlowRibbonControl.GetRibbonById(RibbonId);
-            if (ribbon == null)
-                return;
-
             foreach (var entry in m_items)
             {
-                FlowRibbonPanelSource source = FindPanelSource(ribbon, entry.TabId, entry.PanelId);
+                FlowRibbonPanelSource source = FindPanelSource(entry.TabId, entry.PanelId);
                 RibbonItem flyout = source == null ? null : FindFlyout(source.Items, entry.Cookie);
                 if (flyout != null)
                     source.ExpandFlyout(flyout);

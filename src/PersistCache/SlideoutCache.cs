@@ -30,13 +30,9 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
 
         public override void ApplyChanges()
         {
-            FlowRibbonControl ribbon = FlowRibbonControl.GetRibbonById(RibbonId);
-            if (ribbon == null)
-                return;
-
             foreach (var entry in m_items)
             {
-                FlowRibbonPanelSource source = FindPanelSource(ribbon, entry.TabId, entry.PanelId);
+                FlowRibbonPanelSource source = FindPanelSource(entry.TabId, entry.PanelId);
                 RibbonItem item = source == null ? null : source.FindItem(entry.CmdId);
                 if (item != null && !source.IsItemMoved(item.Id))
                     source.MoveToSlideout(item);
