@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Ribbon.FlowRibbon;
 using Autodesk.Windows;
 
@@ -38,30 +39,12 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
             foreach (var entry in m_items)
             {
                 FlowRibbonPanelSource source = FindPanelSource(entry.TabId, entry.PanelId);
-                RibbonItem flyout = source == null ? null : FindFlyout(source.Items, entry.Cookie);
+                // a flyout already expanded is no longer among the items, so it is not found again
+                RibbonItem flyout = source == null ? null
+                    : source.GetItemEnumerator().FirstOrDefault(x => x is RibbonListButton && x.Cookie == entry.Cookie);
                 if (flyout != null)
                     source.ExpandFlyout(flyout);
             }
-        }
-
-        // A flyout already expanded is no longer among the items, so it is not found again.
-        private static RibbonItem FindFlyout(RibbonItemCollection items, string cookie)
-        {
-            foreach (RibbonItem item in items)
-            {
-                var rowPanel = item as RibbonRowPanel;
-                if (rowPanel != null)
-                {
-                    RibbonItem found = FindFlyout(rowPanel.Items, cookie);
-                    if (found != null)
-                        return found;
-                }
-                else if (item is RibbonListButton && item.Cookie == cookie)
-                {
-                    return item;
-                }
-            }
-            return null;
         }
     }
 }
