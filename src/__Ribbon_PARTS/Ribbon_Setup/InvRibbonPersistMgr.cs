@@ -434,7 +434,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 return string.Empty;
 
             var retIndex = Array.IndexOf(currentIds, previousCandidateId) + 1;
-            if (retIndex == targetIdIndex)
+            if (retIndex == Array.IndexOf(currentIds, targetId))
                 ++retIndex;
 
             if (retIndex >= currentIds.GetLength(0))
@@ -461,7 +461,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
             if (!string.IsNullOrWhiteSpace(candidateId))
             {
                 int retIndex = Array.IndexOf(currentIds, candidateId) - 1;
-                if (retIndex == targetIdIndex)
+                if (retIndex == Array.IndexOf(currentIds, targetId))
                     --retIndex;
 
                 if (retIndex < 0)
