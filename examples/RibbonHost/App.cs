@@ -8,12 +8,14 @@ using Autodesk.Inventor.InvAIRLookResources;
 using Autodesk.Inventor.InvIntegration;
 using Autodesk.Inventor.InvRibbonUIResources;
 using Autodesk.Windows;
+using Autodesk.Windows.ToolBars;
 
 namespace RibbonHost
 {
     /// <summary>
     /// The host's part, as Inventor plays it: hand the library its dispatcher and icon table, build the "Part" ribbon,
     /// initialise it through the library, show it with a search box, and load/save the user's ribbon customization.
+    /// It also fills the application menu, drops what the running edition lacks and keeps the quick access toolbar.
     /// </summary>
     public class App : Application
     {
@@ -37,6 +39,10 @@ namespace RibbonHost
         private static readonly string s_customizationFile =
             Path.Combine(UIGlobal.UICustomizationFolder, UISettingConsts.CUSTOMIZATIONFILENAME);
 
+        // The ribbon's commands a new user finds on the quick access toolbar.
+        private static readonly string[] s_qatCommandIds = { "PartExtrudeCmd", "PartShellCmd" };
+
+        private readonly QatPersistentObjectSource m_qatSource = new QatPersistentObjectSource();
         private InvFlowRibbonControl m_ribbon;
 
         [STAThread]
@@ -53,18 +59,27 @@ namespace RibbonHost
             InvFlowRibbonItem.InstallFlowRibbonItemCreator();
             foreach (KeyValuePair<string, string> entry in s_imageIds)
                 Module.Resources[entry.Key] = entry.Value;
-            HighlightNewManager.Initialize(HighlightNewPath);
             new ToolTipHelpHandler();
+            BuildApplicationMenu();
 
             var appearance = new InvFlowRibbonComboBox { Id = InventorCmdHandler.AppearanceComboId, Text = "Appearance" };
             m_ribbon = BuildRibbon(appearance);
+            foreach (RibbonTab tab in m_ribbon.Tabs)
+            {
+                foreach (RibbonPanel panel in tab.Panels)
+                    panel.Source.Items.RemoveNonEditionItems();
+            }
             InvFlowRibbonUtil.InitButtons(m_ribbon);
             m_ribbon.InitLoadedRibbon();
-            appearance.DoIdleUpdateContent();   // Inventor refreshes its combos on idle; the example fills this one once
+            HighlightNewManager.Initialize(HighlightNewPath);
             LoadCustomization();
 
             MainWindow = new Window { Title = "RibbonHost", Width = 1000, Height = 500, Content = BuildContent() };
-            MainWindow.ContentRendered += (sender, args) => HighlightNewManager.Instance.IsHighlightRibbon = true;
+            MainWindow.ContentRendered += (sender, args) =>
+            {
+                HighlightNewManager.Instance.IsHighlightRibbon = true;
+                appearance.DoIdleUpdateContent();   // Inventor refreshes its combos on idle, once its ribbon is current
+            };
             MainWindow.Show();
         }
 
@@ -76,6 +91,8 @@ namespace RibbonHost
 
         private static InvFlowRibbonControl BuildRibbon(InvFlowRibbonComboBox appearance)
         {
+            var markup = Button("AppMarkupCmd", "Markup");
+            InvEditions.SetInclude(markup, InvEdition.DESKTOP_VIEWER);   // Inventor View's command: not in this edition
             var ribbon = new InvFlowRibbonControl { Id = "Part" };
             ribbon.Tabs.Add(Tab("id_TabModel", "3D Model",
                 Panel("id_PanelP_ModelCreate", "Create",
@@ -84,8 +101,9 @@ namespace RibbonHost
                     SplitButton("PartFilletSplit", Button("PartFilletCmd", "Fillet"), Button("PartChamferCmd", "Chamfer"))),
                 Panel("id_PanelP_ModelModify", "Modify", Button("PartShellCmd", "Shell"), Button("PartDraftCmd", "Draft"))));
             ribbon.Tabs.Add(Tab("id_TabTools", "Tools",
-                Panel("id_PanelP_ToolsMeasure", "Measure", Button("AppMeasureDistanceCmd", "Distance")),
-                Panel("id_PanelP_ToolsOptions", "Options", Button("AppApplicationOptionsCmd", "Application Options"), appearance)));
+                Panel("id_PanelP_ToolsMeasure", "Measure", Button("AppMeasureDistanceCmd", "Distance"), markup),
+                Panel("id_PanelP_ToolsOptions", "Options", Button("AppApplicationOptionsCmd", "Application Options"), appearance,
+                    new InvFlowRibbonChecklistButton { Id = "AppHighlightNewSplit", Text = "Highlight New" })));
             return ribbon;
         }
 
@@ -121,11 +139,30 @@ namespace RibbonHost
             return split;
         }
 
+        // The application menu, which the search looks through too; its items run through the host's command handler.
+        private static void BuildApplicationMenu()
+        {
+            ApplicationMenu menu = ComponentManager.ApplicationMenu;
+            var export = MenuItem("AppExportCmd", "Export");
+            export.Items.Add(MenuItem("AppExportPdfCmd", "PDF"));
+            menu.MenuContent.Items.Add(MenuItem("AppFileSaveCmd", "Save"));
+            menu.MenuContent.Items.Add(export);
+            menu.CommandHandler = ComponentManager.CommandHandler = new InventorCommand();
+            InvFlowRibbonSearcher.Inst.AppMenuContent = menu.MenuContent;
+        }
+
+        private static InvApplicationMenuItem MenuItem(string id, string text)
+        {
+            var item = new InvApplicationMenuItem { Id = id, Text = text, UID = id, CommandHandler = InvApplicationMenu.CommandHandler };
+            InvFlowRibbonUtil.InitializeButton(item, true);
+            return item;
+        }
+
         // The ribbon above the host's search box; picking a result shows where the command lives.
         private UIElement BuildContent()
         {
             var search = new TextBox();
-            var results = new ListBox { DisplayMemberPath = "Text" };
+            var results = new ListBox { DisplayMemberPath = "Path" };
             search.TextChanged += (sender, args) =>
             {
                 results.Items.Clear();
@@ -144,17 +181,32 @@ namespace RibbonHost
 
         private void LoadCustomization()
         {
+            QuickAccessToolBarSource qat = ComponentManager.QuickAccessToolBar;
+            foreach (string id in s_qatCommandIds)
+            {
+                string tabId = "", panelId = "";
+                m_qatSource.Add(m_ribbon.Id, m_ribbon.FindRibbonItemById(id, ref tabId, ref panelId));
+            }
             if (!File.Exists(s_customizationFile))
+            {
+                foreach (RibbonItem item in m_qatSource.GetItems(m_ribbon.Id))
+                    qat.Items.Add(item);
                 return;
+            }
 
             var doc = new XmlDocument();
             doc.Load(s_customizationFile);
-            InvRibbonPersistMgr.x.LoadRibbonCustomizationFromXmlString(doc, m_ribbon);
+            InvRibbonPersistMgr persist = InvRibbonPersistMgr.x;
+            persist.InitializeRibbonCustomization(doc, new[] { m_ribbon });
+            persist.LoadRibbonCustomizationFromXmlString(doc, m_ribbon);
+            persist.LoadQAT(doc, qat, m_ribbon.Id, m_qatSource);
+            persist.LoadRibbonSettings(doc);
         }
 
         private void SaveCustomization()
         {
             InvRibbonPersistMgr persist = InvRibbonPersistMgr.x;
+            persist.SaveQATState(ComponentManager.QuickAccessToolBar, m_ribbon.Id, m_qatSource);
             persist.CreateXmlDocument(InventorVersion);
             if (persist.SaveRibbonCustomization(m_ribbon, ComponentManager.QuickAccessToolBar))
             {
