@@ -32,6 +32,7 @@ namespace RibbonHost
             ["AppMeasureDistanceCmd"] = "AppMeasureDistance",
             ["AppApplicationOptionsCmd"] = "AppApplicationOptions",
             [InventorCmdHandler.AppearanceComboId] = "PartAppearance",
+            ["Error_MissingIcon"] = "Error_MissingIcon",   // InvFlowRibbonUtil.ErrorImage: the icon of commands without one
         };
 
         private static readonly string s_customizationFile =
