@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
@@ -63,13 +64,9 @@ namespace RibbonHost
             new ToolTipHelpHandler();
             BuildApplicationMenu();
 
-            var appearance = new InvFlowRibbonComboBox { Id = InventorCmdHandler.AppearanceComboId, Text = "Appearance" };
-            m_ribbon = BuildRibbon(appearance);
-            foreach (RibbonTab tab in m_ribbon.Tabs)
-            {
-                foreach (RibbonPanel panel in tab.Panels)
-                    panel.Source.Items.RemoveNonEditionItems();
-            }
+            m_ribbon = BuildRibbon();
+            foreach (RibbonPanel panel in m_ribbon.Tabs.SelectMany(t => t.Panels))
+                panel.Source.Items.RemoveNonEditionItems();
             InvFlowRibbonUtil.InitButtons(m_ribbon);
             m_ribbon.InitLoadedRibbon();
             HighlightNewManager.Initialize(HighlightNewPath);
@@ -79,7 +76,12 @@ namespace RibbonHost
             MainWindow.ContentRendered += (sender, args) =>
             {
                 HighlightNewManager.Instance.IsHighlightRibbon = true;
-                appearance.DoIdleUpdateContent();   // Inventor refreshes its combos on idle, once its ribbon is current
+                // Inventor refreshes its combos on idle, once its ribbon is current.
+                foreach (RibbonPanel panel in m_ribbon.Tabs.SelectMany(t => t.Panels))
+                {
+                    foreach (InvFlowRibbonComboBox combo in panel.Source.Items.OfType<InvFlowRibbonComboBox>())
+                        combo.DoIdleUpdateContent();
+                }
             };
             MainWindow.Show();
         }
@@ -90,7 +92,7 @@ namespace RibbonHost
             base.OnExit(e);
         }
 
-        private static InvFlowRibbonControl BuildRibbon(InvFlowRibbonComboBox appearance)
+        private static InvFlowRibbonControl BuildRibbon()
         {
             var markup = Button("AppMarkupCmd", "Markup");
             InvEditions.SetInclude(markup, InvEdition.DESKTOP_VIEWER);   // Inventor View's command: not in this edition
@@ -103,8 +105,15 @@ namespace RibbonHost
                 Panel("id_PanelP_ModelModify", "Modify", Button("PartShellCmd", "Shell"), Button("PartDraftCmd", "Draft"))));
             ribbon.Tabs.Add(Tab("id_TabTools", "Tools",
                 Panel("id_PanelP_ToolsMeasure", "Measure", Button("AppMeasureDistanceCmd", "Distance"), markup),
-                Panel("id_PanelP_ToolsOptions", "Options", Button("AppApplicationOptionsCmd", "Application Options"), appearance,
-                    new InvFlowRibbonChecklistButton { Id = "AppHighlightNewSplit", Text = "Highlight New" })));
+                Panel("id_PanelP_ToolsOptions", "Options", Button("AppApplicationOptionsCmd", "Application Options"),
+                    new InvFlowRibbonComboBox { Id = InventorCmdHandler.AppearanceComboId, Text = "Appearance" },
+                    new InvFlowRibbonChecklistButton { Id = "AppHighlightNewSplit", Text = "Highlight New" }),
+                Panel("id_PanelP_ToolsFormat", "Format",
+                    new InvFlowRibbonColorCombo { Id = InventorCmdHandler.ColorComboId, Text = "Color" },
+                    new InvFlowRibbonLayerCombo { Id = InventorCmdHandler.LayerComboId, Text = "Layer" },
+                    new InvFlowRibbonSketchLineCombo { Id = InventorCmdHandler.LineComboId, Text = "Line Type" },
+                    new InvFlowRibbonLightingStyleCombo { Id = InventorCmdHandler.LightingStyleComboId, Text = "Lighting Style" },
+                    new InvFlowRibbonComboBox { Id = InventorCmdHandler.MaterialComboId, Text = "Material", HasCheckList = true, CheckImage = "INV_Check" })));
             return ribbon;
         }
 

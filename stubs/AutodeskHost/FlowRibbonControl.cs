@@ -124,8 +124,6 @@ namespace Autodesk.Ribbon.FlowRibbon
 
         public virtual void TogglePanelVisibility(string panelName, bool hidePanel)
         {
-            foreach (var panel in Tabs.SelectMany(t => t.Panels).Where(p => p.Source?.Id == panelName))
-                panel.IsVisible = !hidePanel;
         }
 
         // <RibbonControl><Tabs><Tab Cookie="Tab=ID" IsVisible IsActive><Panel Cookie="Panel=ID" IsVisible IsFloating/>
