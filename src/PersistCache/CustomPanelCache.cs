@@ -69,7 +69,8 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
 
         // Adds to the tab's user panel, in their order, the cached items it does not hold yet (so applying twice
         // changes nothing), creating the panel when an item must be added and the tab has none. Each item is
-        // copied from its item host or, without one, from the ribbon; the original stays in its panel.
+        // copied from its item host or, without one, from the ribbon; the original stays in its panel. An item
+        // whose host ribbon is not loaded yet stands as a button with no text until UpdateItems(false) fills it.
         // Returns the user panel, null when the tab has none.
         private static InvFlowRibbonCustomPanel LoadItems(InvFlowRibbonControl ribbon, InvFlowRibbonTab tab, List<CustomPanelItem> items)
         {
@@ -92,7 +93,7 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
                 RibbonItem original = cached.Host == null ? null : cached.Host.FindItem(cached.Id);
                 if (original == null)
                     original = InvFlowRibbonItemHostBase.FindOnRibbon(ribbon, cached.Id, null, null);
-                if (original == null)
+                if (original == null && cached.Host == null)
                     continue;
 
                 if (userPanel == null)
@@ -103,7 +104,7 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
                     separatorPending = false;
                 }
 
-                RibbonItem copy = Copy(original);
+                RibbonItem copy = original == null ? new InvFlowRibbonButton { Id = cached.Id } : Copy(original);
                 copy.Size = cached.ShowLargeButton ? RibbonItemSize.Large : RibbonItemSize.Standard;
                 copy.ShowText = cached.ShowText;
                 AddToMainPanel(userPanel.Source, copy);
