@@ -114,9 +114,12 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
         }
 
         // A new item of the same type with the original's properties; a list button (flyout, split button)
-        // gets copies of its items and the copy of its current item.
+        // gets copies of its items and the copy of its current item. An item of a flyout expanded in its
+        // panel is copied from the item it stands for.
         private static RibbonItem Copy(RibbonItem original)
         {
+            if (original is IFlowRibbonExpandedCommandItem expanded)
+                original = expanded.ExpandedItem;
             var copy = (RibbonItem)Activator.CreateInstance(original.GetType());
             copy.CopyFrom(original);
 

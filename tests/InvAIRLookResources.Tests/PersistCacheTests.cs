@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Autodesk.Inventor.InvAIRLookResources.InvFlowRibbonItemHost;
 using Autodesk.Inventor.InvAIRLookResources.PersistCache;
+using Autodesk.Ribbon.FlowRibbon;
+using Autodesk.Windows;
 using Xunit;
 
 // What InvRibbonPersistMgr caches of a ribbon customization, and the item host's XML (issue 3).
@@ -34,6 +37,19 @@ public class PersistCacheTests
 
         model.Clear();
         Assert.Equal(4, cache.GetCustomPanelItems("Model").Count);
+    }
+
+    [Fact]
+    public void CustomPanelCopiesTheItemAnExpandedFlyoutItemStandsFor()
+    {
+        var hole = new RibbonButton { Id = "PartHoleCmd", Text = "Hole" };
+        var expanded = new FlowRibbonExpandedCommandItem(hole, new RibbonListButton { Id = "PartHoleFlyout" });
+
+        var copy = (RibbonItem)typeof(CustomPanelCache).GetMethod("Copy", BindingFlags.NonPublic | BindingFlags.Static)
+            .Invoke(null, new object[] { expanded });
+
+        Assert.IsType<RibbonButton>(copy);
+        Assert.Equal(("PartHoleCmd", "Hole"), (copy.Id, copy.Text));
     }
 
     [Fact]
