@@ -316,19 +316,21 @@ namespace Autodesk.Ribbon.FlowRibbon
             holder.ResizedSize = item.Size.ToString();
         }
 
-        // Replaces the flyout (a list button of Items), at its place, by one expanded item per child.
+        // Replaces the flyout (a list button of Items or of a row panel in it), at its place, by one expanded item per child.
         public void ExpandFlyout(RibbonItem flyout)
         {
             if (!(flyout is RibbonListButton listButton))
                 return;
-            int index = Items.IndexOf(flyout);
+            RibbonItemCollection items = Items.Contains(flyout) ? Items
+                : Items.OfType<RibbonRowPanel>().Select(r => r.Items).FirstOrDefault(i => i.Contains(flyout));
+            int index = items == null ? -1 : items.IndexOf(flyout);
             if (index < 0)
                 return;
             Customize(() =>
             {
-                Items.RemoveAt(index);
+                items.RemoveAt(index);
                 foreach (var child in listButton.Items.Where(c => !(c is RibbonSeparator)).ToList())
-                    Items.Insert(index++, new FlowRibbonExpandedCommandItem(child, flyout));
+                    items.Insert(index++, new FlowRibbonExpandedCommandItem(child, flyout));
             });
         }
 
