@@ -18,17 +18,19 @@ namespace Autodesk.Windows.ToolBars
         // The built-in commands (undo, redo...) the host puts on the tool bar.
         public RibbonItemCollection StandardCommands { get; } = new RibbonItemCollection();
 
-        // When set, it turns items into cookies and back; else the items' own cookies are used.
+        // When set on ComponentManager.QuickAccessToolBar, it turns the items of any tool bar into cookies and back
+        // (SaveState, LoadState); else the items' own cookies are used.
         public IPersistentObjectSource PersistenceOverride { get; set; }
 
         // One <Item Cookie="..."/> per item in order; items the persistence source gives no cookie are left out.
         public string SaveState()
         {
             var items = new XElement("Items");
+            IPersistentObjectSource persistenceOverride = ComponentManager.QuickAccessToolBar.PersistenceOverride;
             foreach (var item in Items)
             {
-                string cookie = PersistenceOverride != null
-                    ? PersistenceOverride.GetCookieForObject(item)
+                string cookie = persistenceOverride != null
+                    ? persistenceOverride.GetCookieForObject(item)
                     : item is RibbonSeparator ? SeparatorCookie : item.Cookie;
                 if (cookie != null)
                     items.Add(new XElement("Item", new XAttribute("Cookie", cookie)));
@@ -43,11 +45,12 @@ namespace Autodesk.Windows.ToolBars
             var cookies = root.Elements("Content").Elements("Items").Elements()
                 .Select(e => (string)e.Attribute("Cookie")).Where(c => c != null).ToList();
             var known = Items.Concat(StandardCommands).ToList();
+            IPersistentObjectSource persistenceOverride = ComponentManager.QuickAccessToolBar.PersistenceOverride;
             Items.Clear();
             foreach (var cookie in cookies)
             {
-                object obj = PersistenceOverride != null
-                    ? PersistenceOverride.GetObjectFromCookie(cookie)
+                object obj = persistenceOverride != null
+                    ? persistenceOverride.GetObjectFromCookie(cookie)
                     : known.FirstOrDefault(i => i.Cookie == cookie);
                 if (obj == null && cookie == SeparatorCookie)
                     obj = new RibbonSeparator();
