@@ -14,16 +14,6 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
         {
         }
 
-        internal string QatXml
-        {
-            get { return m_qatXml; }
-        }
-
-        internal string QatLocation
-        {
-            get { return m_qatLocation; }
-        }
-
         public void Cache(string qatXml, string qatLocation)
         {
             m_qatXml = qatXml;

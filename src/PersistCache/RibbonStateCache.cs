@@ -14,11 +14,6 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
         {
         }
 
-        internal string StateXml
-        {
-            get { return m_stateXml; }
-        }
-
         public void Cache(string stateXml)
         {
             m_stateXml = stateXml;
