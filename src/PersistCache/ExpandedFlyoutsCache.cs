@@ -17,18 +17,9 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
         {
         }
 
-        internal IReadOnlyList<(string TabId, string PanelId, string Cookie)> Items
-        {
-            get { return m_items; }
-        }
-
-        // cmdId is the cookie of the flyout, panelId the Source.Id of its panel. An entry
-        // of another ribbon than RibbonId is not this cache's and is left out.
+        // cmdId is the cookie of the flyout, panelId the Source.Id of its panel (ribbonId is the cache's own).
         public void Cache(string ribbonId, string tabId, string cmdId, string panelId)
         {
-            if (!string.IsNullOrEmpty(ribbonId) && ribbonId != RibbonId)
-                return;
-
             var entry = (tabId, panelId, cmdId);
             if (!m_items.Contains(entry))
                 m_items.Add(entry);

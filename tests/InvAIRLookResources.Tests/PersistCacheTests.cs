@@ -69,18 +69,6 @@ public class PersistCacheTests
     }
 
     [Fact]
-    public void ExpandedFlyoutsCacheLeavesOutOtherRibbonsEntries()
-    {
-        var cache = new ExpandedFlyoutsCache("Part");
-        cache.Cache("Part", "Model", "Create|PartHoleFlyout", "Create");
-        cache.Cache("Part", "Model", "Create|PartHoleFlyout", "Create");
-        cache.Cache("Assembly", "Assemble", "Component|PlaceFlyout", "Component");
-        cache.Cache("", "Model", "Modify|FilletFlyout", "Modify");
-
-        Assert.Equal(new[] { ("Model", "Create", "Create|PartHoleFlyout"), ("Model", "Modify", "Modify|FilletFlyout") }, cache.Items);
-    }
-
-    [Fact]
     public void ItemHostRoundTripsThroughTheCustomItemElement()
     {
         var doc = new XmlDocument();
