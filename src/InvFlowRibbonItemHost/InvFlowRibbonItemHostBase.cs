@@ -74,8 +74,7 @@ namespace Autodesk.Inventor.InvAIRLookResources.InvFlowRibbonItemHost
             if (ribbon == null || string.IsNullOrEmpty(itemId))
                 return null;
 
-            RibbonTab tab = string.IsNullOrEmpty(tabId) ? null : ribbon.FindRibbonTabById(tabId);
-            RibbonPanel panel = tab == null || string.IsNullOrEmpty(panelId) ? null : tab.FindPanel(panelId);
+            RibbonPanel panel = string.IsNullOrEmpty(tabId) || string.IsNullOrEmpty(panelId) ? null : ribbon.GetRibbonPanelById(tabId, panelId);
             RibbonItem item = panel == null ? null : ribbon.FindRibbonItemById(itemId, panel);
             if (item != null)
                 return item;

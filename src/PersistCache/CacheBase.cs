@@ -23,9 +23,8 @@ namespace Autodesk.Inventor.InvAIRLookResources.PersistCache
         // The flow panel source of the panel panelId on the tab tabId of this cache's ribbon, null when one of them is not there.
         protected FlowRibbonPanelSource FindPanelSource(string tabId, string panelId)
         {
-            FlowRibbonControl ribbon = FlowRibbonControl.GetRibbonById(RibbonId);
-            RibbonTab tab = ribbon == null ? null : ribbon.FindTab(tabId);
-            RibbonPanel panel = tab == null ? null : tab.FindPanel(panelId);
+            var ribbon = FlowRibbonControl.GetRibbonById(RibbonId) as InvFlowRibbonControl;
+            RibbonPanel panel = ribbon == null ? null : ribbon.GetRibbonPanelById(tabId, panelId);
             return panel == null ? null : panel.Source as FlowRibbonPanelSource;
         }
     }
