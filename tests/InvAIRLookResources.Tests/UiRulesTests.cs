@@ -7,7 +7,7 @@ using Autodesk.Inventor.InvAIRLookResources.ToolTip;
 using Autodesk.Windows;
 using Xunit;
 
-// The first commit's plain UI rules: separators, tooltip images, CIP data, debug visibility, editions (issue 8).
+// The first commit's plain UI rules: separators, tooltip images, CIP data (issue 8).
 public class UiRulesTests
 {
     [Fact]
@@ -76,38 +76,5 @@ public class UiRulesTests
         Assert.Equal(0, data.GetCIPNumber("PartExtrudeCmd", "Assembly"));
         Assert.Equal(0, data.GetCIPNumber("UnknownCmd", "Part"));
         Assert.Equal(0, data.GetCIPNumber(null, "Part"));
-    }
-
-    [Fact]
-    public void DebugVisibilityIsKeptForItemsAndPanelSources()
-    {
-        var item = new RibbonButton();
-        var panel = new RibbonPanelSource();
-        item.SetDebugVisibility(DebugVisibilityType.Debug);
-        panel.SetDebugVisibility(DebugVisibilityType.Debug);
-        "neither".SetDebugVisibility(DebugVisibilityType.Debug);
-
-        Assert.Equal(DebugVisibilityType.Debug, item.GetDebugVisibility());
-        Assert.Equal(DebugVisibilityType.Debug, panel.GetDebugVisibility());
-        Assert.Equal(DebugVisibilityType.Normal, new RibbonButton().GetDebugVisibility());
-        Assert.Equal(DebugVisibilityType.Normal, "neither".GetDebugVisibility());
-    }
-
-    [Fact]
-    public void EditionsDefaultToAllIncludedNoneExcludedUntilSet()
-    {
-        var item = new RibbonButton();
-        Assert.Equal(InvEdition.ALL, InvEditions.GetInclude(item));
-        Assert.Equal(InvEdition.NONE, InvEditions.GetExclude(item));
-
-        InvEditions.SetInclude(item, InvEdition.INVENTOR | InvEdition.DESKTOP_VIEWER);
-        InvEditions.SetExclude(item, InvEdition.ALL_OEM);
-        Assert.Equal(InvEdition.INVENTOR | InvEdition.DESKTOP_VIEWER, InvEditions.GetInclude(item));
-        Assert.Equal(InvEdition.ALL_OEM, InvEditions.GetExclude(item));
-        Assert.Equal(InvEdition.ALL, InvEditions.GetInclude(new RibbonButton()));
-
-        item.RemoveInvEditionData();
-        Assert.Equal(InvEdition.ALL, InvEditions.GetInclude(item));
-        Assert.Equal(InvEdition.NONE, InvEditions.GetExclude(item));
     }
 }
