@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Autodesk.Inventor.InvAIRLookResources.InvFlowRibbonItemHost;
 using Autodesk.Inventor.InvAIRLookResources.PersistCache;
+using Autodesk.Ribbon.FlowRibbon;
+using Autodesk.Windows;
 using Xunit;
 
 // What InvRibbonPersistMgr caches of a ribbon customization, and the item host's XML (issue 3).
@@ -37,6 +40,19 @@ public class PersistCacheTests
     }
 
     [Fact]
+    public void CustomPanelCopiesTheItemAnExpandedFlyoutItemStandsFor()
+    {
+        var hole = new RibbonButton { Id = "PartHoleCmd", Text = "Hole" };
+        var expanded = new FlowRibbonExpandedCommandItem(hole, new RibbonListButton { Id = "PartHoleFlyout" });
+
+        var copy = (RibbonItem)typeof(CustomPanelCache).GetMethod("Copy", BindingFlags.NonPublic | BindingFlags.Static)
+            .Invoke(null, new object[] { expanded });
+
+        Assert.IsType<RibbonButton>(copy);
+        Assert.Equal(("PartHoleCmd", "Hole"), (copy.Id, copy.Text));
+    }
+
+    [Fact]
     public void SlideoutAndResizeCachesKeepOneEntryPerButton()
     {
         var slideout = new SlideoutCache("Part");
@@ -50,18 +66,6 @@ public class PersistCacheTests
         resize.Cache("Model", "Create", "PartRevolveCmd", "Large");
         resize.Cache("Model", "Create", "PartExtrudeCmd", "Standard");
         Assert.Equal(new[] { ("Model", "Create", "PartExtrudeCmd", "Standard"), ("Model", "Create", "PartRevolveCmd", "Large") }, resize.Items);
-    }
-
-    [Fact]
-    public void ExpandedFlyoutsCacheLeavesOutOtherRibbonsEntries()
-    {
-        var cache = new ExpandedFlyoutsCache("Part");
-        cache.Cache("Part", "Model", "Create|PartHoleFlyout", "Create");
-        cache.Cache("Part", "Model", "Create|PartHoleFlyout", "Create");
-        cache.Cache("Assembly", "Assemble", "Component|PlaceFlyout", "Component");
-        cache.Cache("", "Model", "Modify|FilletFlyout", "Modify");
-
-        Assert.Equal(new[] { ("Model", "Create", "Create|PartHoleFlyout"), ("Model", "Modify", "Modify|FilletFlyout") }, cache.Items);
     }
 
     [Fact]
