@@ -19,7 +19,7 @@ namespace Autodesk.Windows
 
     public class RibbonItem : INotifyPropertyChanged
     {
-        private string m_id, m_name, m_text, m_keyTip, m_helpTopic, m_description, m_uid;
+        private string m_id = "", m_name, m_text, m_keyTip, m_helpTopic, m_description, m_uid;
         private object m_toolTip, m_tag;
         private object m_image, m_largeImage; // ImageSource, kept as object (see CopyImagesFrom)
         private bool m_isVisible = true, m_isEnabled = true, m_showText = true, m_showImage = true, m_isToolTipEnabled = true;
@@ -29,6 +29,7 @@ namespace Autodesk.Windows
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        // As the framework answers: an item that was never given an id reads "" (the library keys dictionaries by it).
         public string Id { get => m_id; set => SetField(ref m_id, value); }
         public string Name { get => m_name; set => SetField(ref m_name, value); }
         public string Text { get => m_text; set => SetField(ref m_text, value); }
