@@ -36,6 +36,10 @@ namespace RibbonHost
             ["AppApplicationOptionsCmd"] = "AppApplicationOptions",
             [InventorCmdHandler.AppearanceComboId] = "PartAppearance",
             ["Error_MissingIcon"] = "Error_MissingIcon",   // InvFlowRibbonUtil.ErrorImage: the icon of commands without one
+            // HighlightNewManager.SelectComparisonVersion: the status icons of the "Highlight New" release items
+            ["AppHighlightNewActiveIcon"] = "AppHighlightNewActiveIcon",
+            ["AppHighlightNewDefaultIcon"] = "AppHighlightNewDefaultIcon",
+            ["AppHighlightNewInactiveIcon"] = "AppHighlightNewInactiveIcon",
         };
 
         private static readonly string s_customizationFile =
