@@ -38,6 +38,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 		#region // Data Members
 
 		private bool bUpdating = false;
+		private bool bSettingCurSel = false;
 
 		private bool m_HandleOpenComboList = false;
 		private bool m_HandleOpenComboListForEmptyOnly = true;
@@ -315,7 +316,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 		{
 			base.OnCurrentChanging(args);
 
-			if (IsUpdating)
+			if (IsUpdating && !bSettingCurSel)
 				args.NewValue = Current;
 		}
 
@@ -631,12 +632,14 @@ namespace Autodesk.Inventor.InvAIRLookResources
 			bool oldIsUpdating = IsUpdating;
 
 			IsUpdating = true;
+			bSettingCurSel = true;
 
 			if (nIndex >= 0 && nIndex < Items.Count)
 				Current = Items[nIndex];
 			else
 				Current = null;
 
+			bSettingCurSel = false;
 			IsUpdating = oldIsUpdating;
 		}
 
@@ -645,9 +648,11 @@ namespace Autodesk.Inventor.InvAIRLookResources
 			bool oldIsUpdating = IsUpdating;
 
 			IsUpdating = true;
+			bSettingCurSel = true;
 
 			Current = curItem;
 
+			bSettingCurSel = false;
 			IsUpdating = oldIsUpdating;
 		}
 
