@@ -45,14 +45,20 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 return;
             }
             
-            foreach	(FlowRibbonControl oRibbon in	FlowRibbonControl.Ribbons())	
+            try
             {
-                if(oRibbon is InvFlowRibbonControl)
-                    OutputTable((InvFlowRibbonControl)oRibbon, outputTitles, outputForDoc);
-            }
+                foreach	(FlowRibbonControl oRibbon in	FlowRibbonControl.Ribbons())	
+                {
+                    if(oRibbon is InvFlowRibbonControl)
+                        OutputTable((InvFlowRibbonControl)oRibbon, outputTitles, outputForDoc);
+                }
 
-            OutputTableAppMenu(outputTitles, outputForDoc);
-            m_StreamWriter.Close();
+                OutputTableAppMenu(outputTitles, outputForDoc);
+            }
+            finally
+            {
+                m_StreamWriter.Close();
+            }
         }     
         
         public static void OutputTable(InvFlowRibbonControl control, bool outputTitles, bool outputForDoc)
@@ -214,7 +220,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 			        if( rootItem !=	null)
 			        {
 				        // find the full path
-                        String fname = rootItem.LargeImage.ToString();
+                        String fname = rootItem.LargeImage?.ToString();
 				        if(fname != null)
 				        {
 					        // find the last "\"
@@ -820,7 +826,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                     panel.CollapsedPanelImage = image;
                 }
             }
-            else
+            else if (panel != null)
             {
                 // This is a workaround to fix the display issue for the panel title when copying a panel contains
                 // only buttons without the corresponding peeling order data in the FBD file to a ribbon that already has panels.
@@ -936,6 +942,8 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 }
                 item.Image = btnImage;
             }
+            else if (hIcon != IntPtr.Zero)
+                InvUtil.DestroyIcon(hIcon);
 
             if (item.LargeImage == null)
             {
@@ -947,6 +955,8 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 }
                 item.LargeImage = btnLargeImage;
             }
+            else if (hLargeIcon != IntPtr.Zero)
+                InvUtil.DestroyIcon(hLargeIcon);
 	    }
 
         private static String _BuildFileNewIconId(String typeKey)
