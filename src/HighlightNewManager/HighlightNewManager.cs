@@ -109,11 +109,9 @@ namespace Autodesk.Inventor.InvAIRLookResources
 
         public bool SelectComparisonVersion(VersionInfo selectedVersion)
         {
-            // Selecting the current software version needs no update
-            if (VersionInfo.Compare(selectedVersion, _ComparisonVersions.CurrentSoftwareVersionInfo) == 0)
-                return true;
-            // There should be a valid comparison version in the list, otherwise it's a failed start up
-            if (!_ComparisonVersions.Items.Select(x => x.VersionInfo).Contains(selectedVersion, VersionInfo.Comparer))
+            // The current software version is not in the list; any other should be a valid comparison version in the list, otherwise it's a failed start up
+            if (VersionInfo.Compare(selectedVersion, _ComparisonVersions.CurrentSoftwareVersionInfo) != 0
+                && !_ComparisonVersions.Items.Select(x => x.VersionInfo).Contains(selectedVersion, VersionInfo.Comparer))
                 return false;
             //update the status icon of the items in the checklist
             foreach (InvFlowRibbonChecklistButton cachedBtn in _CachedButtons)
@@ -147,7 +145,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 }
             }
             SelectedVersion = selectedVersion;
-            return false;
+            return true;
         }
 
         public void BuildHighlightNewVersionItems()
