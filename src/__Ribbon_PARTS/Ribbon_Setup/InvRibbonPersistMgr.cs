@@ -427,7 +427,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 
             var beforeIds = restoredIds.Take(targetIdIndex).ToArray();
             if (beforeIds.Length < 1)
-                return afterIds[0];
+                return currentIds.FirstOrDefault(t => t != targetId) ?? string.Empty;
 
             var previousCandidateId = beforeIds.Reverse().FirstOrDefault(t => currentIdSet.Contains(t));
             if (string.IsNullOrWhiteSpace(previousCandidateId))
@@ -598,7 +598,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 
             foreach (XmlAttribute a in originalPanelNode.Attributes.OfType<XmlAttribute>())
             {
-                targetPanelNode.Attributes[a.Name].Value = a.Value;
+                ((XmlElement)targetPanelNode).SetAttribute(a.Name, a.Value);
             }
 
             // load state and apply ribbon control layout
@@ -2219,7 +2219,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 
             try
             {
-                var attr = xmlDoc.FirstChild.Attributes["RibbonApperance"];
+                var attr = xmlDoc.DocumentElement.Attributes["RibbonApperance"];
                 if (attr == null)
                     return false;
 
@@ -2283,8 +2283,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 var temporaryDocument = mXmlDoc;
                 try
                 {
-                    CreateXmlFromXmlString(mOriginalCustomizationXmlString);
-                    mOriginalCustomizationXmlDocument = mXmlDoc;
+                    mOriginalCustomizationXmlDocument = CreateXmlFromXmlString(mOriginalCustomizationXmlString) ? mXmlDoc : null;
                 }
                 finally
                 {
