@@ -333,6 +333,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 						RibbonToolTip tip = combo.ToolTip as RibbonToolTip;
 						if (tip != null && tip.Title != null)
 						{
+							mOldTooltipTitle = tip.Title;
 							tip.Title += appendedText;
 						}
 					}
@@ -345,9 +346,12 @@ namespace Autodesk.Inventor.InvAIRLookResources
 			if (item != null)
 			{
 				item.ToolTip = mOldTooltip;
+				if (mOldTooltip is RibbonToolTip tip && mOldTooltipTitle != null)
+					tip.Title = mOldTooltipTitle;
 			}
 			mbTooltipChanged = false;
 			mOldTooltip = null;
+			mOldTooltipTitle = null;
 		}
 
 		public static bool IsProgressiveToolTipOpened
@@ -376,6 +380,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
 		static bool s_IsProgressiveToolTipOpened = false;
 		private bool mbTooltipChanged = false;
 		private object mOldTooltip;
+		private string mOldTooltipTitle;
 
 		//生成帮助文档名称
 		private static string BuildHelpIndex(string commandName)

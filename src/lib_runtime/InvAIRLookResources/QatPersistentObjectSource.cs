@@ -64,7 +64,8 @@ namespace Autodesk.Inventor.InvAIRLookResources
             if (string.IsNullOrEmpty(ribbonName))
                 throw new ArgumentNullException("ribbonName");
 
-            mCheckForSeparatorItems.Add(ribbonName);
+            if (!mCheckForSeparatorItems.Contains(ribbonName))
+                mCheckForSeparatorItems.Add(ribbonName);
         }
 
         /// <summary>This toolbar should not check for separators in the toolbar.

@@ -16,7 +16,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 }
 
                 mColor = value;
-                NotifyPropertyChanged("FontColor");
+                NotifyPropertyChanged("Color");
             }
         }
 
