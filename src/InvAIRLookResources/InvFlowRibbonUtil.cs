@@ -240,7 +240,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                             }
 				        }
 				        else
-                            m_StreamWriter.WriteLine("AppMenu,," + rootItem.Text.Replace('\r',' ') + "," + rootItem.UID + ",0," + fname.ToString() + ",False," + rootItem.Text.Replace('\r',' '));
+                            m_StreamWriter.WriteLine("AppMenu,," + rootItem.Text.Replace('\r',' ') + "," + rootItem.UID + ",0," + fname + ",False," + rootItem.Text.Replace('\r',' '));
 
 			            if (rootItem.Items != null)
 			            {
@@ -251,7 +251,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
                                     ApplicationMenuItem menuItem = item as ApplicationMenuItem;
 						            if( menuItem != null)
 						            {
-							            fname = menuItem.LargeImage.ToString();
+							            fname = menuItem.LargeImage?.ToString();
 							            if(fname != null)
 							            {
 								            // find the last "\"
