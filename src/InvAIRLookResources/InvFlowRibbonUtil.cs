@@ -938,11 +938,10 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 if (hIcon != IntPtr.Zero)
                 {
                     btnImage = Imaging.CreateBitmapSourceFromHIcon(hIcon, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    InvUtil.DestroyIcon(hIcon);
                 }
                 item.Image = btnImage;
             }
-            else if (hIcon != IntPtr.Zero)
+            if (hIcon != IntPtr.Zero)
                 InvUtil.DestroyIcon(hIcon);
 
             if (item.LargeImage == null)
@@ -951,11 +950,10 @@ namespace Autodesk.Inventor.InvAIRLookResources
                 if (hLargeIcon != IntPtr.Zero)
                 {
                     btnLargeImage = Imaging.CreateBitmapSourceFromHIcon(hLargeIcon, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    InvUtil.DestroyIcon(hLargeIcon);
                 }
                 item.LargeImage = btnLargeImage;
             }
-            else if (hLargeIcon != IntPtr.Zero)
+            if (hLargeIcon != IntPtr.Zero)
                 InvUtil.DestroyIcon(hLargeIcon);
 	    }
 
