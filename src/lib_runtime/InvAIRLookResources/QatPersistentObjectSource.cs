@@ -13,7 +13,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
             new Dictionary<string, RibbonItemCollection>();
         private Dictionary<string, RibbonItemCollection> mSeparators =
             new Dictionary<string, RibbonItemCollection>();
-        private List<string> mCheckForSeparatorItems = new List<string>();
+        private HashSet<string> mCheckForSeparatorItems = new HashSet<string>();
         private string mRibbonName = string.Empty;
 
         /// <summary>Current ribbon name</summary>
@@ -64,8 +64,7 @@ namespace Autodesk.Inventor.InvAIRLookResources
             if (string.IsNullOrEmpty(ribbonName))
                 throw new ArgumentNullException("ribbonName");
 
-            if (!mCheckForSeparatorItems.Contains(ribbonName))
-                mCheckForSeparatorItems.Add(ribbonName);
+            mCheckForSeparatorItems.Add(ribbonName);
         }
 
         /// <summary>This toolbar should not check for separators in the toolbar.
